@@ -83,14 +83,12 @@ namespace KPePautoBD
                 else
                     return data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may already have applied the delta, so it is not sent again; only
+                // the channel is rebuilt for the next call.
                 InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null)
-                    return System.DBNull.Value;
-                else
-                    return data;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             //FIN METODO QUE TRATA DE PONER DE NUEVO EN FUNCIONAMIENTO EL SERVIDOR EN CASO DE QUE SE HAYA CAIDO
             catch (Exception ex)
@@ -190,7 +188,7 @@ namespace KPePautoBD
             }
             catch (TimeoutException ex)
             {
-                // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is not retried. The
+                // Unlike AS_GetRecords, a timeout here is not retried. The
                 // caller gets the exception type name plus the inactivity text.
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
@@ -558,14 +556,12 @@ namespace KPePautoBD
                 pDataOUT = pDataOUT_;
                 return res;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may already have run the statement, so it is not sent again; only
+                // the channel is rebuilt for the next call.
                 InicializaServer();
-                object[] pDataIN_ = (object[])pDataIN;
-                object[] pDataOUT_;
-                int res = com.EjecutarSQL(pDataIN_, out pDataOUT_, out pStError);
-                pDataOUT = pDataOUT_;
-                return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             //FIN METODO QUE TRATA DE PONER DE NUEVO EN FUNCIONAMIENTO EL SERVIDOR EN CASO DE QUE SE HAYA CAIDO
             catch (Exception ex)

@@ -2,10 +2,13 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using KPePautoBD;
+using KPePautoBD.ServiceReference;
 using Xunit;
 
 // ActualizarSalidas is read from the console, which the tests share.
@@ -177,6 +180,58 @@ namespace KPePautoBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, salida);
         }
 
+        /// <summary>
+        /// The stand-in, but AS_ApplyUpdates and EjecutarSQL answer only after the client has timed
+        /// out, once the work is done.
+        /// </summary>
+        public class ServidorLento : ServidorKPePauto, IKPePautoWCF
+        {
+            public static int Sentencias;
+
+            object IKPePautoWCF.AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+            {
+                object res = AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                Thread.Sleep(2000);
+                return res;
+            }
+
+            int IKPePautoWCF.EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+            {
+                Interlocked.Increment(ref Sentencias);
+                int res = EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+                Thread.Sleep(2000);
+                return res;
+            }
+        }
+
+        static KPePauto Impaciente(KPePauto cliente)
+        {
+            object com = typeof(KPePauto).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+            return cliente;
+        }
+
+        [Fact]
+        public void UnTimeoutTrasAplicarOEjecutarNoLoRepite()
+        {
+            host.Abort();
+            host = ServidorKPePauto.Abrir(puerto, typeof(ServidorLento));
+            KPePauto cliente = Impaciente(Cliente());
+
+            int errores;
+            COMException ex = Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("lento", new object[] { 1 }, 0, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            object parametros = "";
+            int recs;
+            cliente.AS_GetRecords("lento", -1, out recs, 0, "", ref parametros, ref owner);
+            Assert.Equal(1, recs);
+
+            object salida;
+            string error;
+            Assert.Throws<COMException>(() => Impaciente(cliente).EjecutarSQL(new object[] { "INSERT" }, out salida, out error));
+            Assert.Equal(1, ServidorLento.Sentencias);
+        }
+
         [Fact]
         public void UnaLlamadaTrasDisposeFallaComoCOMException()
         {
@@ -192,7 +247,7 @@ namespace KPePautoBD.Tests
         }
 
         [Fact]
-        public void TrasReiniciarElServidorGetRecordsYEjecutarSQLReconectanYGetProviderNamesNo()
+        public void TrasReiniciarElServidorGetRecordsReconectaEjecutarSQLReconectaSinRepetirYGetProviderNamesNo()
         {
             KPePauto registros = Cliente(), sql = Cliente(), nombres = Cliente();
             host.Abort();
@@ -204,6 +259,8 @@ namespace KPePautoBD.Tests
             Assert.Equal(0, recs);
             object salida;
             string error;
+            // Mono reports the dropped session as a timeout, after which the statement is not sent again.
+            Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
             Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
             COMException ex = Assert.Throws<COMException>(() => nombres.AS_GetProviderNames());
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);

@@ -22,14 +22,15 @@ namespace AppServer
         string empresa = "";
 
         /// <summary>
-        /// Opens the service at net.tcp://localhost:{puerto}/IKPePautoWCF.
+        /// Opens the service at net.tcp://localhost:{puerto}/IKPePautoWCF; servicio, when given, is
+        /// a subclass to serve in its place.
         /// </summary>
-        public static ServiceHost Abrir(int puerto)
+        public static ServiceHost Abrir(int puerto, Type servicio = null)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             binding.MaxReceivedMessageSize = int.MaxValue;
             binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
-            ServiceHost host = new ServiceHost(typeof(ServidorKPePauto));
+            ServiceHost host = new ServiceHost(servicio ?? typeof(ServidorKPePauto));
             SerializadorArreglos.Aplicar(host.AddServiceEndpoint(typeof(IKPePautoWCF), binding,
                 "net.tcp://localhost:" + puerto + "/IKPePautoWCF"));
             host.Open();
