@@ -41,9 +41,8 @@ namespace KPePautoBD
             // Rebuilds the channel from the last endpoint values, so Set_Appserver must have run
             // once before any reconnect; otherwise both values are null.
             Set_Appserver(g_valueA, g_valueB);
-            // Logs in again with the input of the last ProgramLogin call. Only a result of 1
-            // counts as failure; a communication failure inside ProgramLogin returns 0 and is not
-            // reported here.
+            // Logs in again with the input of the last ProgramLogin call. A result of 1, which a
+            // communication failure inside ProgramLogin also returns, counts as failure.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -333,17 +332,17 @@ namespace KPePautoBD
             }
             catch (CommunicationException ex)
             {
-                // Communication failures and timeouts are reported as a 0 return with the message
-                // in p_txtError, instead of an exception.
+                // Communication failures and timeouts are reported as the failure return 1 with the
+                // message in p_txtError, instead of an exception.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -574,8 +573,10 @@ namespace KPePautoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one. The endpoint values are kept
-            // for InicializaServer.
+            // Aborts the previous channel before replacing it. The endpoint values are kept for
+            // InicializaServer.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KPePautoBD.ServiceReference.IKPePautoWCF>(valueA,valueB).Channel;
         }
 
