@@ -25,8 +25,7 @@ namespace KPePautoBD
         //METODO QUE TRATA DE PONER DE NUEVO EN FUNCIONAMIENTO EL SERVIDOR EN CASO DE QUE SE HAYA CAIDO
         object g_data_in;
         /// <summary>
-        /// Written only by the login replay in InicializaServer; the value is not read anywhere
-        /// shown.
+        /// Written only by the login replay in InicializaServer; the value is not read anywhere.
         /// </summary>
         object g_data_out;
         string g_Txterror;
@@ -549,8 +548,8 @@ namespace KPePautoBD
                 // here.
                 object[] pDataIN_ = (object[])pDataIN;
                 object[] pDataOUT_;
-                // The retry runs the SQL again, and the shown code does not show whether the
-                // failed first attempt reached the server.
+                // The retry runs the SQL again, whether or not the failed first attempt reached
+                // the server.
                 int res = com.EjecutarSQL(pDataIN_, out pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return res;
