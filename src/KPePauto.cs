@@ -478,8 +478,7 @@ namespace KPePautoBD
             try
             {
                 object[] pDataIN_ = (object[])pDataIN;
-                int res = com.GenerarRMT(pDataIN_);
-                return res;
+                return com.GenerarRMT(pDataIN_);
             }
             catch (FaultException ex)
             {
